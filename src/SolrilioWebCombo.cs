@@ -128,9 +128,7 @@ namespace CydeTix
             get
             {
                 string s = ((string)ViewState["DataValueField"]);
-                // The fallback '' is a quoted script literal, not an empty string, because this
-                // value is written directly into the onclick script.
-                return ((s == null) ? "''" : s);
+                return ((s == null) ? String.Empty : s);
             }
             set
             {
@@ -215,10 +213,10 @@ namespace CydeTix
             string upUrl = Page.ClientScript.GetWebResourceUrl(GetType(), "CydeTix.resource.xpblueup.gif");
             string downUrl = Page.ClientScript.GetWebResourceUrl(GetType(), "CydeTix.resource.xpbluedn.gif");
 
-            // Unit values are reduced to whole pixels here. Width.Value is parsed as an int, so a
-            // fractional value such as 150.5 throws, and a percentage unit loses its type.
-            Height = (Unit)int.Parse(Height.Value.ToString());
-            Width = (Unit)int.Parse(Width.Value.ToString());
+            // Unit values are reduced to whole pixels here: a fractional value such as 150.5 is
+            // truncated, and a percentage unit loses its type.
+            Height = (Unit)(int)Height.Value;
+            Width = (Unit)(int)Width.Value;
 
             // In the designer the list is rendered with zero height.
             if (DesignMode) Height = (Unit)0;
@@ -234,8 +232,8 @@ namespace CydeTix
             // drop-down image set at right:3px.
             output.Write("<input type=\"text\" id=\"{0}_tb\" value=\"{1}\" style=\"width:{2}px; padding:2px;\"" + (_textReadOnly ? " readonly=\"readonly\"" : "") + " name=\"{3}_tb\"", ClientID, HttpUtility.HtmlAttributeEncode(Text), Width.Value - 10,UniqueID);
             // With AutoPostBack on, a change in the text box posts the page back with an empty
-            // argument.
-            if(AutoPostBack)output.Write(" onchange=\"{0}();\" ",Page.ClientScript.GetPostBackEventReference(this,""));
+            // argument. The event reference is already the __doPostBack call.
+            if(AutoPostBack)output.Write(" onchange=\"{0};\" ",Page.ClientScript.GetPostBackEventReference(this,""));
           
             output.Write("/>");
          
