@@ -336,12 +336,12 @@ namespace CydeTix
             bool check = Page.ClientScript.IsClientScriptIncludeRegistered(GetType(), "jquery");
             if (!check)
             {
-                Page.ClientScript.RegisterClientScriptInclude("jquery", jqueryUrl);
+                Page.ClientScript.RegisterClientScriptInclude(GetType(), "jquery", jqueryUrl);
             }
             check = Page.ClientScript.IsClientScriptIncludeRegistered(GetType(), "simulateddl");
             if (!check)
             {
-                Page.ClientScript.RegisterClientScriptInclude("simulateddl", simulateddlUrl);
+                Page.ClientScript.RegisterClientScriptInclude(GetType(), "simulateddl", simulateddlUrl);
             }
         }
 
