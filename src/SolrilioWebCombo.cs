@@ -14,7 +14,7 @@ namespace CydeTix
     public class SolrilioWebCombo : Control, IPostBackDataHandler
     {
         /// <summary>
-        /// These defaults apply only when the session counter is missing at CreateChildControls.
+        /// These defaults apply only when the request's counter is missing at CreateChildControls.
         /// </summary>
         int z_indexBox = 999;
         int z_indexList = 998;
@@ -258,15 +258,15 @@ namespace CydeTix
             base.Render(output);
         }
         /// <summary>
-        /// The counter is seeded only once per session and is never reset, so it keeps decreasing
-        /// across requests and pages for as long as the session lasts.
+        /// The counter is kept for the current request only and is seeded once in it, so every
+        /// page starts again from 999.
         /// </summary>
         protected override void OnLoad(EventArgs e)
         {
 
-            if (System.Web.HttpContext.Current.Session["ControlsCount"] == null)
+            if (System.Web.HttpContext.Current.Items["ControlsCount"] == null)
             {
-                System.Web.HttpContext.Current.Session["ControlsCount"] = "999";
+                System.Web.HttpContext.Current.Items["ControlsCount"] = "999";
             }
             base.OnLoad(e);
             
@@ -279,17 +279,17 @@ namespace CydeTix
             base.OnPreRender(e);
         }
         /// <summary>
-        /// Each combo takes two z-index values from the session counter and lowers it by two. With
+        /// Each combo takes two z-index values from the request's counter and lowers it by two. With
         /// a start of "999", the first control gets 999 for the box and 998 for the list, and the
         /// next gets 997 and 996. Earlier controls therefore sit above later ones.
         /// </summary>
         protected override void CreateChildControls()
         {
-            if (System.Web.HttpContext.Current.Session["ControlsCount"] != null)
+            if (System.Web.HttpContext.Current.Items["ControlsCount"] != null)
             {
-                z_indexBox = int.Parse(System.Web.HttpContext.Current.Session["ControlsCount"].ToString());
-                z_indexList = int.Parse(System.Web.HttpContext.Current.Session["ControlsCount"].ToString()) - 1;
-                System.Web.HttpContext.Current.Session["ControlsCount"] = int.Parse(System.Web.HttpContext.Current.Session["ControlsCount"].ToString()) - 2;
+                z_indexBox = int.Parse(System.Web.HttpContext.Current.Items["ControlsCount"].ToString());
+                z_indexList = int.Parse(System.Web.HttpContext.Current.Items["ControlsCount"].ToString()) - 1;
+                System.Web.HttpContext.Current.Items["ControlsCount"] = int.Parse(System.Web.HttpContext.Current.Items["ControlsCount"].ToString()) - 2;
             }
             base.CreateChildControls();
         }

@@ -46,6 +46,9 @@ test('each combo renders its parts and the page includes its resources once', as
     { z: '997', hidden: 'English', readOnly: true, box: '240px', img: 'imgDropDown', list: ['244px', '100px', 'none', '996'] },
     { z: '995', hidden: 'Free', readOnly: false, box: '190px', img: 'imgDropDown', list: ['194px', '150px', 'none', '994'] },
   ]);
+  // A second visit in the same session gets the same z-index values.
+  await page.reload();
+  assert.deepStrictEqual(await page.$$eval('.divDropDown', lists => lists.map(l => l.style.zIndex)), ['998', '996', '994']);
   assert.strictEqual(await page.locator('head link#ArainwebcomboCss').count(), 1);
   assert.strictEqual(await page.locator('head style').count(), 1);
   assert.strictEqual(await page.locator('script[src]').count(), 2);
