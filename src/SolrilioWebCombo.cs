@@ -301,20 +301,20 @@ namespace CydeTix
         private void RegisterCss()
         {
             string loadUrl = Page.ClientScript.GetWebResourceUrl(GetType(), "CydeTix.resource.load.gif");
-            bool exsits = false;
+            bool exists = false;
             foreach (System.Web.UI.Control control in Page.Header.Controls)
             {
                 if (control.ID == "ArainwebcomboCss")
                 {
-                    exsits = true;
+                    exists = true;
                     break;
                 }
             }
-            if (!exsits)
+            if (!exists)
             {
-                string bareUrl = Page.ClientScript.GetWebResourceUrl(GetType(), "CydeTix.resource.Style.css");
+                string cssUrl = Page.ClientScript.GetWebResourceUrl(GetType(), "CydeTix.resource.Style.css");
                 HtmlLink htmlLink = new HtmlLink();
-                htmlLink.Href = bareUrl;
+                htmlLink.Href = cssUrl;
                 htmlLink.ID = "ArainwebcomboCss";
                 htmlLink.Attributes.Add("rel", "stylesheet");
                 htmlLink.Attributes.Add("type", "text/css");
