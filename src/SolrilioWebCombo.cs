@@ -215,11 +215,11 @@ namespace CydeTix
 
             // Unit values are reduced to whole pixels here: a fractional value such as 150.5 is
             // truncated, and a percentage unit loses its type.
-            Height = (Unit)(int)Height.Value;
-            Width = (Unit)(int)Width.Value;
+            Height = (int)Height.Value;
+            Width = (int)Width.Value;
 
             // In the designer the list is rendered with zero height.
-            if (DesignMode) Height = (Unit)0;
+            if (DesignMode) Height = 0;
 
             output.Write("<div class=\"Arainwebcombo\" style=\"position:relative; width:{0}; z-index:{1};\">", Width.ToString(),z_indexBox );
 
